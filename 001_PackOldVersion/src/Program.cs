@@ -8,10 +8,10 @@ namespace PackOldVersion
     {
         static void Main(string[] args)
         {
-            string fullPath = Path.GetFullPath(@".\");
+            string fullPath = Path.GetFullPath(@"./");
 
             Console.WriteLine("Read config.xml...");
-            fullPath += @"\config.xml";
+            fullPath += @"/config.xml";
 
             if (File.Exists(fullPath) == false)
             {
@@ -40,7 +40,7 @@ namespace PackOldVersion
                 // changes every expected folder.
                 string old_path = idx.ToString() + "_" + cur_path;
                 idx++;
-                string to_path = httpd + "\\" + cur_path;
+                string to_path = httpd + "/" + cur_path;
                 Console.WriteLine("[" + old_path + "] To [" + to_path + "]");
 
                 // Relative paths resolve against the working directory, not the executable's

@@ -288,6 +288,8 @@ namespace readZENVEREX
 
                 myStreamReader = new StreamReader(myStream, System.Text.Encoding.GetEncoding("UTF-8"));
                 returnValue = myStreamReader.ReadToEnd();
+                // Closed so that its connection is free for the next read; Mono holds it until then.
+                myWebResponse.Close();
 
             }
             catch (Exception e)

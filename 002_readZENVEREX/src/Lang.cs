@@ -33,9 +33,9 @@ namespace readZENVEREX
                 // attribute read falls back to "en-US". A config.xml that fails to load throws
                 // outside the try.
                 if (lang == null) {
-                    if (File.Exists(".\\config.xml")) {
+                    if (File.Exists("./config.xml")) {
                         XmlDocument xmldoc = new XmlDocument();
-                        xmldoc.Load(".\\config.xml");
+                        xmldoc.Load("./config.xml");
                         try {
                             XmlElement xmlelem = xmldoc.DocumentElement;
                             if ( xmlelem.HasAttribute("lang"))

@@ -125,6 +125,8 @@ namespace readZENVEREX
                 System.IO.Stream resStream = response.GetResponseStream();
                 System.IO.StreamReader reader = new System.IO.StreamReader(resStream, Encoding.GetEncoding("UTF-8"));
                 returnString = reader.ReadToEnd();
+                // Closed so that its connection is free for the next read; Mono holds it until then.
+                response.Close();
             }
             catch (Exception e)
             {
@@ -211,7 +213,7 @@ namespace readZENVEREX
                     if (m.Count > 0)
                     {
                         if (forDisp)
-                            webBrowser1.Url = new System.Uri(System.Windows.Forms.Application.StartupPath + "\\xmlswf\\sample.html");
+                            webBrowser1.Url = new System.Uri(System.Windows.Forms.Application.StartupPath + "/xmlswf/sample.html");
                         else
                             recordMsg("Record:" + http + ",trnedlog Inst-" + inst, 0);
                     }
@@ -310,17 +312,19 @@ namespace readZENVEREX
             HoldLoadHistrory = true;
             cmbDate.Items.Clear();
             if (cmbLogs.SelectedIndex >= Httpd.Count) return;
-            // Each .csv under StartupPath\host\log name adds its base name, minus the
-            // four-character ".csv", as a date entry. cmbDate_SelectedIndexChanged then reads
-            // StartupPath\host\date\inst_name.csv.
-            string path = System.Windows.Forms.Application.StartupPath + "\\" + Httpd[cmbLogs.SelectedIndex] + "\\" + cmbLogs.Text;
+            // Each date folder under StartupPath/host that holds inst_name.csv adds its name as a
+            // date entry, in name order. cmbDate_SelectedIndexChanged then reads
+            // StartupPath/host/date/inst_name.csv.
+            string path = System.Windows.Forms.Application.StartupPath + "/" + Httpd[cmbLogs.SelectedIndex];
             DirectoryInfo Folder = new DirectoryInfo(path);
             if (Folder.Exists)
             {
-                FileInfo[] Info = Folder.GetFiles("*.csv");
+                DirectoryInfo[] Info = Folder.GetDirectories();
+                Array.Sort(Info, (a, b) => string.CompareOrdinal(a.Name, b.Name));
                 for (int i = 0; i < Info.Length; i++)
                 {
-                    cmbDate.Items.Add(Info[i].Name.Substring(0, Info[i].Name.Length - 4));
+                    if (File.Exists(Info[i].FullName + "/" + TrendlogInst[cmbLogs.SelectedIndex] + "_" + cmbLogs.Text + ".csv"))
+                        cmbDate.Items.Add(Info[i].Name);
                 }
             }
             if (cmbDate.Items.Count > 0)
@@ -357,6 +361,9 @@ namespace readZENVEREX
             InitGroup();
             Recording = true;
             tcbtype.SelectedIndex = 1; //即時資料
+            // Cleared first, so that selecting log i always changes the selection, also for the
+            // log that was selected before the run.
+            cmbLogs.SelectedIndex = -1;
             for (int i = 0; i < cmbLogs.Items.Count; i++)
             {
                 // Changing the selection raises comboBox1_SelectedIndexChanged, which performs the
@@ -408,8 +415,8 @@ namespace readZENVEREX
                 http = (string)Httpd[cmbLogs.SelectedIndex],
                 inst = TrendlogInst[cmbLogs.SelectedIndex].ToString()
             };
-            string fullpath = System.Windows.Forms.Application.StartupPath + "\\" + l.http + "\\" + (string)(cmbDate.SelectedItem);
-            string fullfilename = fullpath + "\\" + l.inst + "_" + l.name + ".csv";
+            string fullpath = System.Windows.Forms.Application.StartupPath + "/" + l.http + "/" + (string)(cmbDate.SelectedItem);
+            string fullfilename = fullpath + "/" + l.inst + "_" + l.name + ".csv";
             FileInfo Info = new FileInfo(fullfilename);
             if (Info.Exists)
             {
@@ -421,7 +428,7 @@ namespace readZENVEREX
                 var m = new makeXml(txtData.Text, l, System.Windows.Forms.Application.StartupPath, true, dayMode);
                 if (m.Count > 0)
                 {
-                    webBrowser1.Url = new System.Uri(System.Windows.Forms.Application.StartupPath + "\\xmlswf\\sample.html");
+                    webBrowser1.Url = new System.Uri(System.Windows.Forms.Application.StartupPath + "/xmlswf/sample.html");
                 }
             }
         }
@@ -540,10 +547,10 @@ namespace readZENVEREX
         {
             // The relative paths here and in SaveGroupData resolve against the current directory,
             // not StartupPath as elsewhere.
-            if (!System.IO.File.Exists(@".\GroupConfig.xml")) return;
+            if (!System.IO.File.Exists(@"./GroupConfig.xml")) return;
 
             GroupConfig.Group.Dispose();
-            System.Xml.XmlDocument xd = new XmlDocument(); xd.Load(@".\GroupConfig.xml");
+            System.Xml.XmlDocument xd = new XmlDocument(); xd.Load(@"./GroupConfig.xml");
             System.Collections.Generic.List<GroupConfig.Log> logs = new List<GroupConfig.Log>();
             //載入各群組
             foreach (XmlElement xeGroup in xd.DocumentElement.SelectNodes("Group"))
@@ -572,8 +579,8 @@ namespace readZENVEREX
             // An empty date is skipped; SaveGroupData relies on this for its first flush, made
             // while pDate is still "".
             if (theDate == null || theDate == "") return;
-            if (!Directory.Exists(@".\Groups\" + theDate)) Directory.CreateDirectory(@".\Groups\" + theDate);
-            string filename = @".\Groups\" + theDate + "\\" + gpName + ".csv";
+            if (!Directory.Exists(@"./Groups/" + theDate)) Directory.CreateDirectory(@"./Groups/" + theDate);
+            string filename = @"./Groups/" + theDate + "/" + gpName + ".csv";
             // FileMode.Create replaces any earlier file for the same date and group.
             using (FileStream fsW = new FileStream(filename, FileMode.Create))
             {
@@ -633,8 +640,8 @@ namespace readZENVEREX
                     .Style = OfficeOpenXml.Style.ExcelBorderStyle.Medium;
 
                 //存檔
-                if (!Directory.Exists(@".\Groups\" + theDate)) Directory.CreateDirectory(@".\Groups\" + theDate);
-                string s_filename = @".\Groups\" + theDate + "\\" + gpName + ".xlsx";
+                if (!Directory.Exists(@"./Groups/" + theDate)) Directory.CreateDirectory(@"./Groups/" + theDate);
+                string s_filename = @"./Groups/" + theDate + "/" + gpName + ".xlsx";
                 excelPackage.SaveAs(new FileInfo(s_filename)); //存檔
             }
         }
@@ -664,10 +671,10 @@ namespace readZENVEREX
 
         private void SaveGroupData()
         {
-            if (!System.IO.File.Exists(@".\GroupConfig.xml")) return;
-            if (!System.IO.Directory.Exists(@".\Groups")) System.IO.Directory.CreateDirectory(@".\Groups");
+            if (!System.IO.File.Exists(@"./GroupConfig.xml")) return;
+            if (!System.IO.Directory.Exists(@"./Groups")) System.IO.Directory.CreateDirectory(@"./Groups");
             string pDate = "";
-            System.Xml.XmlDocument xd = new XmlDocument(); xd.Load(@".\GroupConfig.xml");
+            System.Xml.XmlDocument xd = new XmlDocument(); xd.Load(@"./GroupConfig.xml");
             //讀取各群組
             foreach (XmlElement xeGroup in xd.DocumentElement.SelectNodes("Group"))
             {

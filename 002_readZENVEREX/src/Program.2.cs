@@ -4,7 +4,7 @@ using readZENVEREX.Properties;
 
 namespace readZENVEREX
 {
-	class Program
+	partial class Program
 	{
 		[STAThread]
 		static int Main(string[] args)

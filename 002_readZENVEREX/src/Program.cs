@@ -4,13 +4,13 @@ using System.Threading;
 
 namespace readZENVEREX
 {
-    static class Program
+    static partial class Program
     {
         /// <summary>
         /// 應用程式的主要進入點。
         /// </summary>
         [STAThread]
-        static void Main()
+        internal static void Run()
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

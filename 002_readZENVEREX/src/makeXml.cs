@@ -157,7 +157,7 @@ namespace readZENVEREX
             else
                 v += "\n\r<axis_category color='ff8080' size='9'  alpha='75' orientation='diagonal_down' />";
             v += dateValue + "\n\r" + buff + "\n\r</chart>";
-            string FileName = ApplicationPath + "\\xmlswf\\sample.xml";
+            string FileName = ApplicationPath + "/xmlswf/sample.xml";
             try
             {
                 FileInfo fi = new FileInfo(FileName);
@@ -422,6 +422,9 @@ namespace readZENVEREX
             {
                 using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
                 {
+                    // "\r\n" on every system: the history view hands these lines to getTimeValue,
+                    // which splits on it.
+                    sw.NewLine = "\r\n";
                     foreach (String[] i in lst)
                         sw.WriteLine(i[0] + "," + i[1]);
                 }
@@ -447,14 +450,14 @@ namespace readZENVEREX
                     DateTimeNow = DateTimeNow.Substring(0, DateTimeNow.LastIndexOf('/'));
                 DateTimeNow = DateTimeNow.Replace('/', '_');
                 // --- get save name
-                string savePath = Path.GetFullPath(".\\" + logInfo.http);
+                string savePath = Path.GetFullPath("./" + logInfo.http);
                 // A folder is made per day, or per month in month mode, for example "2010_03".
-                if (!Directory.Exists(savePath + "\\" + DateTimeNow))
-                    Directory.CreateDirectory(savePath + "\\" + DateTimeNow);
+                if (!Directory.Exists(savePath + "/" + DateTimeNow))
+                    Directory.CreateDirectory(savePath + "/" + DateTimeNow);
                 string fname = logInfo.inst + "_" + logInfo.name;
                 fname = fname.Replace('/', '_');
                 fname = fname.Replace('\\', '_');
-                string savedPath = savePath + "\\" + DateTimeNow + "\\" + fname + ".csv";
+                string savedPath = savePath + "/" + DateTimeNow + "/" + fname + ".csv";
                 // On a change of target file, pending rows for the previous file are written
                 // before the new file's existing rows are loaded.
                 if (savedPath != path)
