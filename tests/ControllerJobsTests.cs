@@ -7,16 +7,8 @@ using readZENVEREX;
 using Xunit;
 
 /// <summary>The recorder's jobs against the controller stand-in, as a user runs them.</summary>
-public class ControllerJobsTests : RecorderTest
+public class ControllerJobsTests : ControllerTest
 {
-    readonly Controller ctl = new Controller();
-
-    public override void Dispose()
-    {
-        ctl.Dispose();
-        base.Dispose();
-    }
-
     [Fact]
     public void ConfigureListsAddsDeletesAndSavesAndTheMainWindowReloads()
     {

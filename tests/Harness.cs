@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,7 +15,8 @@ using Xunit;
 /// <summary>
 /// Each test runs in the recorder's program folder: under a test host that is
 /// Application.StartupPath (the host's own folder), made the working folder as AppMain does,
-/// with the xmlswf folder the recorder ships. What a test leaves there is removed afterwards.
+/// with the xmlswf folder that printfXml writes into. What a test leaves there is removed
+/// afterwards.
 /// </summary>
 public abstract class RecorderTest : IDisposable
 {
@@ -58,6 +58,18 @@ public abstract class RecorderTest : IDisposable
     protected static string Read(string path)
     {
         return File.Exists(path) ? File.ReadAllText(path) : "";
+    }
+}
+
+/// <summary>A recorder test with the controller stand-in beside it.</summary>
+public abstract class ControllerTest : RecorderTest
+{
+    protected readonly Controller ctl = new Controller();
+
+    public override void Dispose()
+    {
+        ctl.Dispose();
+        base.Dispose();
     }
 }
 

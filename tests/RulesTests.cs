@@ -81,16 +81,8 @@ public class RulesTests : RecorderTest
 }
 
 /// <summary>The rules of the jobs that talk to the controller.</summary>
-public class ControllerRulesTests : RecorderTest
+public class ControllerRulesTests : ControllerTest
 {
-    readonly Controller ctl = new Controller();
-
-    public override void Dispose()
-    {
-        ctl.Dispose();
-        base.Dispose();
-    }
-
     [Fact]
     public void GetListRefusesAnEmptyHostAndAWrongPassword()
     {
