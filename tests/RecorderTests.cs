@@ -39,7 +39,7 @@ public class RecorderTests : RecorderTest
     }
 
     [Fact]
-    public void HistoryListsRecordedDatesAndShowsTheChosenDay()
+    public void HistoryShowsTheFirstRecordedDayAndThenTheChosenDay()
     {
         WriteConfig("day", "hostA,3,Flow");
         new makeXml("2026/12/01 23:50       1.5\r\n2026/12/02 00:10       2.5\r\n2026/12/02 00:20       3.5\r\n",
@@ -50,6 +50,8 @@ public class RecorderTests : RecorderTest
             w.Get<ComboBox>("cmbLogs").SelectedIndex = 0;
             ComboBox dates = w.Get<ComboBox>("cmbDate");
             Assert.Equal(new[] { "2026_12_01", "2026_12_02" }, dates.Items.Cast<string>());
+            Assert.Contains("2026/12/01 23:50     1.5", w.Get<TextBox>("txtData").Text);
+            Assert.Contains("<number tooltip='1.5'>1.5</number>", Read(Path.Combine(AppDir, "xmlswf", "sample.xml")));
 
             dates.SelectedIndex = 1;
 

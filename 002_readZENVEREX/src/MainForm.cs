@@ -308,7 +308,7 @@ namespace readZENVEREX
             txtData.Text = "";
             if (cmbLogs.SelectedIndex < 0) { HoldLoadHistrory = false; return; }
             // HoldLoadHistrory stops cmbDate_SelectedIndexChanged from loading data while the date
-            // list is being refilled and its first entry selected.
+            // list is being refilled; selecting its first entry afterwards loads that date.
             HoldLoadHistrory = true;
             cmbDate.Items.Clear();
             if (cmbLogs.SelectedIndex >= Httpd.Count) return;
@@ -327,11 +327,11 @@ namespace readZENVEREX
                         cmbDate.Items.Add(Info[i].Name);
                 }
             }
+            HoldLoadHistrory = false;
             if (cmbDate.Items.Count > 0)
             {
                 cmbDate.SelectedIndex = 0;
             }
-            HoldLoadHistrory = false;
         }
 
         private void tcbtype_SelectedIndexChanged(object sender, EventArgs e)
