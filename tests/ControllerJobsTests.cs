@@ -41,8 +41,7 @@ public class ControllerJobsTests : ControllerTest
                 Modal.Answer(DialogResult.OK, texts),
                 Modal.Answer(DialogResult.OK, texts),
                 Modal.Answer(DialogResult.Yes),
-                Modal.Answer(DialogResult.Yes),
-                Modal.Answer(DialogResult.OK));
+                Modal.Answer(DialogResult.Yes));
 
             Assert.Equal(new[] { "Temp", "Hum", "Power" }, listed);
             Assert.Contains("1 記錄已新增: Power(5)", texts[0]);
@@ -128,7 +127,7 @@ public class ControllerJobsTests : ControllerTest
         using (var form = new FormDriver(new Export_Form("Temp", ctl.Host, 1)))
         {
             Modal.Run(() => form.Form.ShowDialog(),
-                f => f is Export_Form && ExportSteps.Start(form, new DateTime(2026, 12, 1, 15, 0, 0), new DateTime(2026, 12, 1, 16, 0, 0)),
+                f => f is Export_Form && ExportSteps.Start(form, new DateTime(2026, 12, 1, 2, 0, 0), new DateTime(2026, 12, 1, 3, 0, 0)),
                 f => ExportSteps.Done(form) && Modal.Later(f, () =>
                 {
                     listed = form.Get<RichTextBox>("richTextBox").Text;
@@ -138,8 +137,8 @@ public class ControllerJobsTests : ControllerTest
                 }),
                 f => f.GetType().Name == "DialogForm" && Modal.Later(f, () => f.AcceptButton.PerformClick()));
         }
-        Assert.Equal("2026/12/01 15:00 , 65\n", listed.Split(new[] { '\n' }, 2)[0] + "\n");
-        Assert.EndsWith("2026/12/01 16:00 , 68\n", listed);
+        Assert.Equal("2026/12/01 02:00 , 26\n", listed.Split(new[] { '\n' }, 2)[0] + "\n");
+        Assert.EndsWith("2026/12/01 03:00 , 29\n", listed);
         Assert.Equal(listed, File.ReadAllText(saved));
     }
 }

@@ -48,6 +48,10 @@ public class RulesTests : RecorderTest
 
         new makeXml("2026/12/02 00:00       9\r\n2026/12/02 00:10       9\r\n2026/12/02 00:20       3\r\n", Flow, AppDir, false, true);
         Assert.Equal(new[] { "2026/12/02 00:10,2", "2026/12/02 00:20,3" }, Lines("hostA", "2026_12_02", "3_Flow.csv"));
+
+        // A line without a double space is passed over; the readings after it are kept.
+        new makeXml("Trend log 3\r\n2026/12/02 00:30       4\r\n", Flow, AppDir, false, true);
+        Assert.Equal("2026/12/02 00:30,4", Lines("hostA", "2026_12_02", "3_Flow.csv").Last());
     }
 
     [Fact]
@@ -101,12 +105,13 @@ public class ControllerRulesTests : ControllerTest
     }
 
     [Fact]
-    public void ExportPastTheLastRecordSaysDataNotEnoughAndStopCancels()
+    public void ExportPastTheLastRecordSaysDataNotEnoughStopCancelsAndAFailedReadIsShown()
     {
         ctl.Log(1, "Temp", new DateTime(2026, 12, 1), 120);
         ctl.Start();
+        Control.CheckForIllegalCrossThreadCalls = true; // as .NET does under a debugger
         var texts = new List<string>();
-        string listed = null, stopped = null;
+        string listed = null, stopped = null, failed = null;
         using (var form = new FormDriver(new Export_Form("Temp", ctl.Host, 1)))
         {
             Modal.Run(() => form.Form.ShowDialog(),
@@ -114,16 +119,27 @@ public class ControllerRulesTests : ControllerTest
                 Modal.Answer(DialogResult.OK, texts),
                 f => ExportSteps.Done(form) && Keep(out listed, form),
                 f => ExportSteps.Start(form, new DateTime(2026, 12, 1, 1, 0, 0), new DateTime(2026, 12, 1, 2, 0, 0)) && Stop(form),
-                f => ExportSteps.Done(form) && Keep(out stopped, form) && Close(f));
+                f => ExportSteps.Done(form) && Keep(out stopped, form) && Down(ctl),
+                f => ExportSteps.Start(form, new DateTime(2026, 12, 1, 1, 0, 0), new DateTime(2026, 12, 1, 2, 0, 0)),
+                Modal.Answer(DialogResult.OK, texts),
+                f => ExportSteps.Done(form) && Keep(out failed, form) && Close(f));
         }
-        Assert.Contains("Data not enough after ", Assert.Single(texts));
+        Assert.Contains("Data not enough after ", texts[0]);
         Assert.EndsWith("2026/12/01 19:40 , 79\n2026/12/01 19:50 , 79.5\n", listed);
         Assert.Equal("", stopped);
+        Assert.StartsWith("No data from record ", texts[1]);
+        Assert.Contains("\n[1] ", failed);
     }
 
     static bool Stop(FormDriver form)
     {
         form.Click("btn_getData_Click");
+        return true;
+    }
+
+    static bool Down(Controller ctl)
+    {
+        ctl.Stop();
         return true;
     }
 

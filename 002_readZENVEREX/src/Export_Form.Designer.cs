@@ -50,9 +50,9 @@ namespace readZENVEREX
         //msg
         private void recordMsg(string msg, int id)
         {
-            string m = "[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + " : " + msg;
-            richTextBox.AppendText(m + "\n");
-            richTextBox.ScrollToCaret();
+            string m = "[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : " + msg;
+            // Called from the worker thread, so the line goes to the box through its progress event.
+            backgroundWorker.ReportProgress(1, m);
         }
 
         private void Export_Form_Load(object sender, EventArgs e)
@@ -149,7 +149,8 @@ namespace readZENVEREX
                     string msg = holder_start + "/" + itemsHolder.Count + " [" + cur_index + "]:" + cur_item.dt;
                     Console.WriteLine(msg);
                     backgroundWorker.ReportProgress(1, msg);
-                    items.Add(cur_item);
+                    // The search may stop a few records before the start time; those are not listed.
+                    if (cur_item.dt >= startTime) items.Add(cur_item);
                     lastIndex = cur_index;
                     lastTime = cur_item.dt;
                 }
@@ -209,6 +210,8 @@ namespace readZENVEREX
                 String returnValue = ReadHttp(index, 10000);
                 itemsHolder = getTimeValue(returnValue);
                 holder_start = index;
+                // An empty page, from a failed read or with no time,value line, ends the download.
+                if (itemsHolder.Count == 0) throw new InvalidDataException("No data from record " + index);
                 return itemsHolder[0];
             }
             else if (index == holder_start) return itemsHolder[0];
@@ -228,7 +231,8 @@ namespace readZENVEREX
                 {
                     string line = data.Substring(0, nlPt);
                     data = data.Substring(nlPt + 2);
-                    if (line.IndexOf(';') >= 0) continue;
+                    // Lines with ';', and lines whose first comma lies further on, are passed over.
+                    if (line.IndexOf(';') >= 0 || spPt > nlPt) continue;
                     string datetime = line.Substring(0, spPt);
                     string dtFormat = "yyyy/MM/dd HH:mm";
                     if (datetime.IndexOf(':') != datetime.LastIndexOf(':')) dtFormat = "yyyy/MM/dd HH:mm:ss";
@@ -269,6 +273,7 @@ namespace readZENVEREX
             btn_getData.Text = "Get Data";
             btn_save.Enabled = true;
             backgroundWorker = null;
+            if (e.Error != null) MessageBox.Show(e.Error.Message);
         }
 
         private string ReadHttp(Int32 start,Int32 timeout)

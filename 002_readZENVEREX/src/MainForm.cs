@@ -106,7 +106,7 @@ namespace readZENVEREX
             using (System.IO.StreamWriter outfile = new System.IO.StreamWriter(
                 System.Windows.Forms.Application.StartupPath + "//record.txt", true))
             {
-                outfile.WriteLine("[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + " : " + msg);
+                outfile.WriteLine("[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : " + msg);
             }
         }
 

@@ -55,8 +55,8 @@ namespace readZENVEREX
             count = 0;
             TimeValue.Clear();
             Value.Clear();
-            // Each pass takes one line. It stops at the first line with no double space after its
-            // start or no line break, so later lines are dropped.
+            // Each pass takes one line. It stops once no double space is left after the start of
+            // the line.
             while (data != "")
             {
                 // Appending "\r\n" after trimming gives the last line an end marker, so Rpos is
@@ -69,8 +69,9 @@ namespace readZENVEREX
                 {
                     string buf = data.Substring(0, Rpos);
                     data = data.Substring(Rpos + 2);
-                    // Lines containing ';' are skipped without being counted.
-                    if (buf.IndexOf(';') < 0)
+                    // Lines containing ';', and lines whose double space lies further on, are
+                    // skipped without being counted.
+                    if (buf.IndexOf(';') < 0 && Lpos < Rpos)
                     {
                         string t = buf.Substring(0, Lpos);
                         string s = buf.Substring(Lpos);
@@ -201,7 +202,7 @@ namespace readZENVEREX
             // Appends, so the log keeps growing across runs.
             using (StreamWriter writer = new StreamWriter(AppPath + "//record.txt", true))
             {
-                writer.WriteLine("[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + " : " + msg);
+                writer.WriteLine("[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : " + msg);
             }
         }
 

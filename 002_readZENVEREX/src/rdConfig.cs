@@ -376,6 +376,8 @@ namespace readZENVEREX
             this.cmbLang.DisplayMember = "Display";
             this.cmbLang.ValueMember = "Value";
             cmbLang.SelectedValue = Lang.GetLang;
+			// Filling the box raises cmbLang_SelectedIndexChanged; only a choice after this is a change.
+			LangChange = false;
         }
 		private void loadConfig()
 		{
