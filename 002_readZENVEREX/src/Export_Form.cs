@@ -1,171 +1,330 @@
 using System;
-using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using System.Net;
+using System.Text;
+using System.Globalization;
+using System.Collections.Generic;
+using System.Threading;
 using System.ComponentModel;
 
 namespace readZENVEREX
 {
     public partial class Export_Form : Form
     {
+        private DateTime startTime;
+        private DateTime endTime;
+
+        private string url;
+        private int inst;
+
+        private System.Windows.Forms.DateTimePicker picker_start;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Button btn_getData;
+        private System.Windows.Forms.RichTextBox richTextBox;
+        private System.Windows.Forms.Label lb_url;
+        private System.Windows.Forms.Label lb_name;
+        private System.Windows.Forms.Button btn_save;
+        private System.Windows.Forms.SaveFileDialog saveFileDialog;
+        private System.ComponentModel.BackgroundWorker backgroundWorker = null;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.DateTimePicker picker_end;
+
+        private List<DataItem> itemsHolder = new List<DataItem>();
+        private int holder_start = 0;
+
         /// <summary>
-        /// 清除任何使用中的資源。
+        /// 設計工具所需的變數。
         /// </summary>
-        /// <param name="disposing">如果應該處置 Managed 資源則為 true，否則為 false。</param>
-        protected override void Dispose(bool disposing)
+        private System.ComponentModel.IContainer components = null;
+
+        public Export_Form(String name, String url,int inst)
         {
-            // When disposing is false the call comes from the finalizer, where managed components
-            // must be left untouched.
-            if (disposing && (components != null))
+            InitializeComponent();
+            lb_url.Text = url;
+            lb_name.Text = name;
+            this.url = url;
+            this.inst = inst;
+        }
+
+        //msg
+        private void recordMsg(string msg, int id)
+        {
+            string m = "[" + id.ToString() + "] " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " : " + msg;
+            // Called from the worker thread, so the line goes to the box through its progress event.
+            backgroundWorker.ReportProgress(1, m);
+        }
+
+        private void Export_Form_Load(object sender, EventArgs e)
+        {
+            startTime = DateTime.Now;
+            startTime = startTime.AddSeconds(-2500);
+            picker_start.Value = startTime;
+            picker_start.MaxDate = startTime;
+        }
+
+        private void picker_start_ValueChanged(object sender, EventArgs e)
+        {
+            picker_end.MinDate = picker_start.Value.AddMinutes(1);
+        }
+
+        private void btn_getData_Click(object sender, EventArgs e)
+        {
+            //if busy, stop the thread and return
+            bool isBussy = false;
+            if(backgroundWorker != null) if(backgroundWorker.IsBusy) isBussy = true;
+            if (isBussy)
             {
-                components.Dispose();
+                btn_getData.Text = "Get Data";
+                btn_save.Enabled = true;
+                backgroundWorker.CancelAsync();
+                return;
             }
-            // Runs on both paths so the form's controls and handle are still released.
-            base.Dispose(disposing);
+
+            startTime = picker_start.Value;
+            endTime = picker_end.Value;
+
+            btn_getData.Text = "Stop";
+            btn_save.Enabled = false;
+            richTextBox.Clear();
+            if (backgroundWorker == null) backgroundWorker = new System.ComponentModel.BackgroundWorker();
+            backgroundWorker.WorkerReportsProgress = true;
+            backgroundWorker.WorkerSupportsCancellation = true;
+
+            backgroundWorker.DoWork += BackgroundWorker_DoWork;
+            backgroundWorker.ProgressChanged += BackgroundWorker_ProgressChanged;
+            backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
+            backgroundWorker.RunWorkerAsync();
         }
 
-        #region Windows Form 設計工具產生的程式碼
-
-        /// <summary>
-        /// 此為設計工具支援所需的方法 - 請勿使用程式碼編輯器修改
-        /// 這個方法的內容。
-        /// </summary>
-        private void InitializeComponent()
+        private void btn_save_Click(object sender, EventArgs e)
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Export_Form));
-            this.picker_start = new System.Windows.Forms.DateTimePicker();
-            this.label1 = new System.Windows.Forms.Label();
-            this.btn_getData = new System.Windows.Forms.Button();
-            this.richTextBox = new System.Windows.Forms.RichTextBox();
-            this.lb_url = new System.Windows.Forms.Label();
-            this.lb_name = new System.Windows.Forms.Label();
-            this.btn_save = new System.Windows.Forms.Button();
-            this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
-            this.label2 = new System.Windows.Forms.Label();
-            this.picker_end = new System.Windows.Forms.DateTimePicker();
-            this.SuspendLayout();
-            // 
-            // picker_start
-            // 
-            this.picker_start.CustomFormat = "yyyy / MM / dd  HH:mm";
-            this.picker_start.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
-            this.picker_start.Location = new System.Drawing.Point(81, 84);
-            this.picker_start.Margin = new System.Windows.Forms.Padding(4);
-            this.picker_start.Name = "picker_start";
-            this.picker_start.Size = new System.Drawing.Size(265, 25);
-            this.picker_start.TabIndex = 0;
-            this.picker_start.ValueChanged += new System.EventHandler(this.picker_start_ValueChanged);
-            // 
-            // label1
-            // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(16, 92);
-            this.label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(31, 15);
-            this.label1.TabIndex = 1;
-            this.label1.Text = "start";
-            // 
-            // btn_getData
-            // 
-            this.btn_getData.Location = new System.Drawing.Point(127, 165);
-            this.btn_getData.Margin = new System.Windows.Forms.Padding(4);
-            this.btn_getData.Name = "btn_getData";
-            this.btn_getData.Size = new System.Drawing.Size(100, 29);
-            this.btn_getData.TabIndex = 2;
-            this.btn_getData.Text = "Get Data";
-            this.btn_getData.UseVisualStyleBackColor = true;
-            this.btn_getData.Click += new System.EventHandler(this.btn_getData_Click);
-            // 
-            // richTextBox
-            // 
-            this.richTextBox.Location = new System.Drawing.Point(356, 15);
-            this.richTextBox.Margin = new System.Windows.Forms.Padding(4);
-            this.richTextBox.Name = "richTextBox";
-            this.richTextBox.Size = new System.Drawing.Size(571, 265);
-            this.richTextBox.TabIndex = 3;
-            this.richTextBox.Text = "";
-            // 
-            // lb_url
-            // 
-            this.lb_url.AutoSize = true;
-            this.lb_url.Location = new System.Drawing.Point(16, 19);
-            this.lb_url.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            this.lb_url.Name = "lb_url";
-            this.lb_url.Size = new System.Drawing.Size(35, 15);
-            this.lb_url.TabIndex = 4;
-            this.lb_url.Text = "URL";
-            // 
-            // lb_name
-            // 
-            this.lb_name.AutoSize = true;
-            this.lb_name.Location = new System.Drawing.Point(16, 49);
-            this.lb_name.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            this.lb_name.Name = "lb_name";
-            this.lb_name.Size = new System.Drawing.Size(40, 15);
-            this.lb_name.TabIndex = 4;
-            this.lb_name.Text = "Name";
-            // 
-            // btn_save
-            // 
-            this.btn_save.Enabled = false;
-            this.btn_save.Location = new System.Drawing.Point(127, 252);
-            this.btn_save.Margin = new System.Windows.Forms.Padding(4);
-            this.btn_save.Name = "btn_save";
-            this.btn_save.Size = new System.Drawing.Size(100, 29);
-            this.btn_save.TabIndex = 2;
-            this.btn_save.Text = "Save Data";
-            this.btn_save.UseVisualStyleBackColor = true;
-            this.btn_save.Click += new System.EventHandler(this.btn_save_Click);
-            // 
-            // saveFileDialog
-            // 
-            this.saveFileDialog.Filter = "(*.csv)|*.csv";
-            // 
-            // label2
-            // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(16, 132);
-            this.label2.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(27, 15);
-            this.label2.TabIndex = 1;
-            this.label2.Text = "end";
-            // 
-            // picker_end
-            // 
-            this.picker_end.CustomFormat = "yyyy / MM / dd  HH:mm";
-            this.picker_end.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
-            this.picker_end.Location = new System.Drawing.Point(81, 124);
-            this.picker_end.Margin = new System.Windows.Forms.Padding(4);
-            this.picker_end.Name = "picker_end";
-            this.picker_end.Size = new System.Drawing.Size(265, 25);
-            this.picker_end.TabIndex = 0;
-            // 
-            // Export_Form
-            // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 15F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(944, 296);
-            this.Controls.Add(this.lb_name);
-            this.Controls.Add(this.lb_url);
-            this.Controls.Add(this.richTextBox);
-            this.Controls.Add(this.btn_save);
-            this.Controls.Add(this.btn_getData);
-            this.Controls.Add(this.label2);
-            this.Controls.Add(this.label1);
-            this.Controls.Add(this.picker_end);
-            this.Controls.Add(this.picker_start);
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
-            this.Margin = new System.Windows.Forms.Padding(4);
-            this.Name = "Export_Form";
-            this.Text = "Export";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Export_Form_FormClosing);
-            this.Load += new System.EventHandler(this.Export_Form_Load);
-            this.ResumeLayout(false);
-            this.PerformLayout();
-
+            if (richTextBox.Text == "") return;
+            saveFileDialog.InitialDirectory = Application.StartupPath;
+            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+            {
+                string fileName = saveFileDialog.FileName;
+                FileStream fs = File.Create(fileName);
+                StreamWriter sr = new StreamWriter(fs);
+                sr.Write(richTextBox.Text);
+                sr.Flush();
+                sr.Close();
+                fs.Close();
+            }
         }
 
-        #endregion
+        private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            Console.WriteLine("back work start");
+            DataItem lastItem = getItem(1);
+            int index = getIndex(startTime);
+            
+            int cur_index = index;
+            List<DataItem> items = new List<DataItem>();
+
+            DataItem cur_item = getItem(cur_index);
+            
+            int lastIndex = cur_index;
+            DateTime lastTime = cur_item.dt;
+            
+            int err_count = 0;
+
+            Console.WriteLine("Tag:" + cur_item.dt.CompareTo(endTime));
+            while (cur_item.dt.CompareTo(endTime) <= 0 && !backgroundWorker.CancellationPending)
+            {
+                if (cur_item.dt == lastItem.dt && index != 1)
+                {
+                    backgroundWorker.ReportProgress(2, "Data not enough after " + lastTime);
+                    break;
+                }
+                if (cur_item.dt <= lastTime && cur_index != index)
+                {
+                    string err = "start:" + holder_start + "=================\nError on [" + lastIndex + "] :" + lastTime + "\nError on [" + cur_index + "] :" + cur_item.dt + "\n========================================";
+                    Console.WriteLine(err);
+                    backgroundWorker.ReportProgress(1, err);
+                    err_count++;
+                }
+                else{
+                    err_count = 0;
+                    string msg = holder_start + "/" + itemsHolder.Count + " [" + cur_index + "]:" + cur_item.dt;
+                    Console.WriteLine(msg);
+                    backgroundWorker.ReportProgress(1, msg);
+                    // The search may stop a few records before the start time; those are not listed.
+                    if (cur_item.dt >= startTime) items.Add(cur_item);
+                    lastIndex = cur_index;
+                    lastTime = cur_item.dt;
+                }
+                
+                if (err_count >= 500)
+                {
+                    backgroundWorker.ReportProgress(2, "time error order");
+                    break;
+                }
+                cur_index++;
+                cur_item = getItem(cur_index);
+            }
+
+            backgroundWorker.ReportProgress(0, items);
+            Console.WriteLine("back work end");
+        }
+        
+        private Int32 getIndex(DateTime search)
+        {
+            Int32 end = 1; Int32 start = int.MaxValue - 1;
+
+            DataItem initialItem = getItem(1);
+            if (initialItem.dt.CompareTo(search) >= 0) return 1;
+
+            while (end <= start && start - end >= 6 && !backgroundWorker.CancellationPending)
+            {
+                Int32 cur = (start + end) / 2;
+
+                Console.WriteLine(end + ", " + cur + ", " + start);
+                backgroundWorker.ReportProgress(1, end + ", " + cur + ", " + start);
+                DataItem curItem = getItem(cur);
+                Int32 result = curItem.dt.CompareTo(search);
+                if (initialItem.dt == curItem.dt)
+                {
+                    start = cur - 1;
+                    continue;
+                }
+
+                if (result == 0)
+                {
+                    return cur;
+                }
+                else if (result < 0)
+                {
+                    end = cur + 1;
+                }
+                else if (result > 0)
+                {
+                    start = cur - 1;
+                }
+            }
+            return end;
+        }
+
+        private DataItem getItem(int index) {
+            if (index < holder_start || (index >= holder_start + itemsHolder.Count)){
+                String returnValue = ReadHttp(index, 10000);
+                itemsHolder = getTimeValue(returnValue);
+                holder_start = index;
+                // An empty page, from a failed read or with no time,value line, ends the download.
+                if (itemsHolder.Count == 0) throw new InvalidDataException("No data from record " + index);
+                return itemsHolder[0];
+            }
+            else if (index == holder_start) return itemsHolder[0];
+            else return itemsHolder[index - holder_start];
+        }
+
+        private List<DataItem> getTimeValue(string data)
+        {
+            data = data.Replace("<br>","\r\n");
+            List<DataItem> timeValume = new List<DataItem>();
+            while (data != "")
+            {
+                data = data.Trim() + "\r\n";
+                Int32 spPt = data.IndexOf(",");
+                Int32 nlPt = data.IndexOf("\r\n");
+                if (spPt > 0 && nlPt > 0)
+                {
+                    string line = data.Substring(0, nlPt);
+                    data = data.Substring(nlPt + 2);
+                    // Lines with ';', and lines whose first comma lies further on, are passed over.
+                    if (line.IndexOf(';') >= 0 || spPt > nlPt) continue;
+                    string datetime = line.Substring(0, spPt);
+                    string dtFormat = "yyyy/MM/dd HH:mm";
+                    if (datetime.IndexOf(':') != datetime.LastIndexOf(':')) dtFormat = "yyyy/MM/dd HH:mm:ss";
+                    
+                    DateTime a = DateTime.ParseExact(datetime, dtFormat, CultureInfo.InvariantCulture);
+                    string value = line.Substring(spPt + 1);
+                    timeValume.Add(new DataItem(a, value));
+                }
+                else
+                {
+                    break;
+                }
+            }
+            return timeValume;
+        }
+
+        private void BackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            if (e.ProgressPercentage == 0)
+            {
+                List<DataItem> timeSet = (List<DataItem>)e.UserState;
+                Int32 count = e.ProgressPercentage;
+                string msg = "";
+                foreach (DataItem data in timeSet)
+                {
+                    msg += data.dt.ToString("yyyy/MM/dd HH:mm") + " , " + data.v + "\n";
+                    count++;
+                }
+                richTextBox.Clear();
+                richTextBox.Text = msg;
+            }
+            else if (e.ProgressPercentage == 1) richTextBox.AppendText((string)e.UserState + "\n");
+            else MessageBox.Show((string)e.UserState);
+        }
+
+        private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            btn_getData.Text = "Get Data";
+            btn_save.Enabled = true;
+            backgroundWorker = null;
+            if (e.Error != null) MessageBox.Show(e.Error.Message);
+        }
+
+        private string ReadHttp(Int32 start,Int32 timeout)
+        {
+            String url = "http://" + this.url + "/cgi-bin/php/php/trendlogtext.php?ID=" + inst + "&start=" + start;
+            
+            WebRequest myWebRequest = WebRequest.Create(url);
+            myWebRequest.Timeout = timeout;
+            WebResponse myWebResponse;
+            Stream myStream;
+            StreamReader myStreamReader;
+            String returnValue;
+            try
+            {
+                myWebResponse = myWebRequest.GetResponse();
+                myStream = myWebResponse.GetResponseStream();
+
+                myStreamReader = new StreamReader(myStream, System.Text.Encoding.GetEncoding("UTF-8"));
+                returnValue = myStreamReader.ReadToEnd();
+                // Closed so that its connection is free for the next read; Mono holds it until then.
+                myWebResponse.Close();
+
+            }
+            catch (Exception e)
+            {
+                recordMsg(e.Message, 1);
+                returnValue = "";
+            }
+            return returnValue;
+        }
+
+        private void Export_Form_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if(backgroundWorker != null) if(backgroundWorker.IsBusy) backgroundWorker.CancelAsync();
+        }
+
+        private class DataItem
+        {
+            public DateTime dt;
+            public string v;
+
+            public DataItem(DateTime dt,string v){
+                this.dt = dt;
+                this.v = v;
+            }
+
+            public DataItem(DataItem item)
+            {
+                this.dt = item.dt;
+                this.v = item.v;
+            }
+        }
     }
 }
