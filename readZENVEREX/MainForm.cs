@@ -230,7 +230,7 @@ namespace readZENVEREX
             }
         }
 
-        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void cmbLogs_SelectedIndexChanged(object sender, EventArgs e)
         {
             txtData.Text = "";
             this.Refresh();
@@ -249,10 +249,10 @@ namespace readZENVEREX
 
         private void btnReload_Click(object sender, EventArgs e)
         {
-            comboBox1_SelectedIndexChanged(null, null);
+            cmbLogs_SelectedIndexChanged(null, null);
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             tcbtype.SelectedIndex = 1;
             rdConfig rdcfg = new rdConfig(System.Windows.Forms.Application.StartupPath);
@@ -366,7 +366,7 @@ namespace readZENVEREX
             cmbLogs.SelectedIndex = -1;
             for (int i = 0; i < cmbLogs.Items.Count; i++)
             {
-                // Changing the selection raises comboBox1_SelectedIndexChanged, which performs the
+                // Changing the selection raises cmbLogs_SelectedIndexChanged, which performs the
                 // actual read for log i.
                 cmbLogs.SelectedIndex = i;
                 tslRecordTime.Text = rm.GetString("Trendlog_Loading") + (i + 1) + "/" + cmbLogs.Items.Count;
@@ -434,7 +434,7 @@ namespace readZENVEREX
         }
 
         //關閉程序與隱藏時最小化
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // The tray icon is hidden first so it does not remain after exit, and is shown again
             // if the close is cancelled.
@@ -454,7 +454,7 @@ namespace readZENVEREX
             }
         }
 
-        private void Form1_Resize(object sender, EventArgs e)
+        private void MainForm_Resize(object sender, EventArgs e)
         {
             // Minimizing hides the window to the tray; notifyIcon1_DoubleClick shows it again.
             if (System.Windows.Forms.FormWindowState.Minimized == this.WindowState)
@@ -779,7 +779,7 @@ namespace readZENVEREX
             this.cmbLogs.Name = "cmbLogs";
             this.cmbLogs.Size = new System.Drawing.Size(285, 23);
             this.cmbLogs.TabIndex = 2;
-            this.cmbLogs.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.cmbLogs.SelectedIndexChanged += new System.EventHandler(this.cmbLogs_SelectedIndexChanged);
             // 
             // txtData
             // 
@@ -1076,9 +1076,9 @@ namespace readZENVEREX
             this.Margin = new System.Windows.Forms.Padding(4);
             this.Name = "MainForm";
             this.Text = "WC-RB Recorder";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.Load += new System.EventHandler(this.Form1_Load);
-            this.Resize += new System.EventHandler(this.Form1_Resize);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
+            this.Load += new System.EventHandler(this.MainForm_Load);
+            this.Resize += new System.EventHandler(this.MainForm_Resize);
             ((System.ComponentModel.ISupportInitialize)(this.numStart)).EndInit();
             this.toolStrip1.ResumeLayout(false);
             this.toolStrip1.PerformLayout();

@@ -46,11 +46,11 @@ public abstract class RecorderTest : IDisposable
             + "</ZENVEREX_RECORDER>");
     }
 
-    /// <summary>A main window as Form1_Load leaves it, its hourly timer held.</summary>
+    /// <summary>A main window as MainForm_Load leaves it, its hourly timer held.</summary>
     protected static FormDriver MainWindow()
     {
         var form = new FormDriver(new readZENVEREX.MainForm());
-        form.Call("Form1_Load", null, EventArgs.Empty);
+        form.Call("MainForm_Load", null, EventArgs.Empty);
         form.Get<System.Windows.Forms.Timer>("tmrSec").Enabled = false;
         return form;
     }
