@@ -254,12 +254,10 @@ namespace readZENVEREX
             if (e.ProgressPercentage == 0)
             {
                 List<DataItem> timeSet = (List<DataItem>)e.UserState;
-                Int32 count = e.ProgressPercentage;
                 string msg = "";
                 foreach (DataItem data in timeSet)
                 {
                     msg += data.dt.ToString("yyyy/MM/dd HH:mm") + " , " + data.v + "\n";
-                    count++;
                 }
                 richTextBox.Clear();
                 richTextBox.Text = msg;

@@ -191,7 +191,7 @@ namespace readZENVEREX
         void readTrendlog(int Index, bool forDisp)
         {
             string http = Httpd[Index].ToString();
-            string inst = ((int)TrendlogInst[Index]).ToString();
+            string inst = TrendlogInst[Index].ToString();
             // numStart is sent as the start parameter; its designer minimum and default are -1.
             string url = "http://" + http + "/cgi-bin/php/php/trendlogtext.php?ID=" + inst + "&start=" + numStart.Value.ToString();
             try
@@ -415,7 +415,7 @@ namespace readZENVEREX
                 http = (string)Httpd[cmbLogs.SelectedIndex],
                 inst = TrendlogInst[cmbLogs.SelectedIndex].ToString()
             };
-            string fullpath = System.Windows.Forms.Application.StartupPath + "/" + l.http + "/" + (string)(cmbDate.SelectedItem);
+            string fullpath = System.Windows.Forms.Application.StartupPath + "/" + l.http + "/" + cmbDate.SelectedItem;
             string fullfilename = fullpath + "/" + l.inst + "_" + l.name + ".csv";
             FileInfo Info = new FileInfo(fullfilename);
             if (Info.Exists)

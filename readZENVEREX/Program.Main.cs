@@ -9,12 +9,7 @@ namespace readZENVEREX
 		[STAThread]
 		static int Main(string[] args)
 		{
-			AppMain app;
-			string appDir=Application.StartupPath;
-
-			app = new AppMain(appDir);
-
-			return app.parseCmd(args);
+			return new AppMain(Application.StartupPath).parseCmd(args);
 		}
 
 	}

@@ -146,7 +146,7 @@ namespace readZENVEREX
             // labels.
             if (count > 30)
             {
-                dateValue = (string)TimeValue[0] + " ~ " + (string)TimeValue[count - 1];
+                dateValue = TimeValue[0] + " ~ " + TimeValue[count - 1];
                 dateValue =
                     "\n\r<draw>" +
                     "\n\r<text\n\r x='200'" + "\n\r y='435'" + "\n\r width='300'" + "\n\r height='100'" + "\n\r h_align='center' " + "\n\r color='ffffff'" + "\n\r size='12'" + "\n\r>" + dateValue + "</text>" +

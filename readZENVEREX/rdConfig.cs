@@ -432,7 +432,7 @@ namespace readZENVEREX
 				XmlElement elechild=conf.CreateElement("Log");
 				elechild.SetAttribute("name",(string)lstTdList.Items[i]);
 				elechild.SetAttribute("httpd",(string)lsHttpd[i]);
-				elechild.SetAttribute("inst",((int)lsTrendInst[i]).ToString());
+				elechild.SetAttribute("inst",lsTrendInst[i].ToString());
 
 				ele.AppendChild(elechild);
 			}
@@ -579,9 +579,9 @@ namespace readZENVEREX
 				lsHttpd.Clear();
 				foreach(object[] ob in templs)
 				{
-					lstTdList.Items.Add((string)ob[0]);
-					lsTrendInst.Add((int)ob[1]);
-					lsHttpd.Add((string)ob[2]);
+					lstTdList.Items.Add(ob[0]);
+					lsTrendInst.Add(ob[1]);
+					lsHttpd.Add(ob[2]);
 				}
 			}
 		}
@@ -641,7 +641,7 @@ namespace readZENVEREX
 		{
 			if(lstTdList.SelectedIndex<0) return;
 
-			lblTip.Text="Httpd://"+(string)lsHttpd[lstTdList.SelectedIndex]+", trendlog instance :"+((int)lsTrendInst[lstTdList.SelectedIndex]).ToString();
+			lblTip.Text="Httpd://"+lsHttpd[lstTdList.SelectedIndex]+", trendlog instance :"+lsTrendInst[lstTdList.SelectedIndex];
 		}
 
 		private void lstTdLable_DoubleClick(object sender, System.EventArgs e)
